@@ -1,5 +1,6 @@
 using Interop.QBFC13;
 using System;
+using System.Globalization;
 using System.Windows.Forms;
 
 namespace QBWillow
@@ -10,6 +11,7 @@ namespace QBWillow
         public bool Connect(ref QBSessionManager qb_session, ref string s_Message)
         {
             bool bSuccess = false;
+            bool bConnected = false;
 
             s_Message = "";
 
@@ -19,17 +21,16 @@ namespace QBWillow
             try
             {
                 qb_session.OpenConnection("", "QBWillow");
+                bConnected = true;
                 qb_session.BeginSession("", ENOpenMode.omDontCare);
                 bSuccess = true;
             }
             catch (Exception e)
             {
                 s_Message = "Failed to Connect to QuickBooks instance." + e.Message;
-                // bSuccess only becomes true after both calls succeed, and nothing after that can
-                // throw, so this cleanup never runs.
-                if (bSuccess == true)
+                // Only BeginSession can have failed after the connection opened, so no session is open.
+                if (bConnected == true)
                 {
-                    qb_session.EndSession();
                     qb_session.CloseConnection();
 
                 }
@@ -74,7 +75,7 @@ namespace QBWillow
            s_Message = "";
 
            // Appends ".0" to the double's text, so 13 gives "13.0" while 2.1 gives "2.1.0".
-           s_Version = Convert.ToString(QBFCLatestVersion(qb_session)) + ".0";
+           s_Version = Convert.ToString(QBFCLatestVersion(qb_session), CultureInfo.InvariantCulture) + ".0";
    
             
             return bSuccess;
@@ -106,8 +107,7 @@ namespace QBWillow
 
 
 
-                // Parsed with the current culture, so a decimal-comma locale can misread "13.0".
-                d = Convert.ToDouble(versions.GetAt(i));
+                d = Convert.ToDouble(versions.GetAt(i), CultureInfo.InvariantCulture);
 
 
 

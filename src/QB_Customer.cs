@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Forms;
 using Interop.QBFC13;
 
@@ -18,34 +19,43 @@ namespace QBWillow
             msgSetRequest.AppendHostQueryRq();
 
             SessionManager.OpenConnection("", "IDN InvoiceAdd C# sample");
-            SessionManager.BeginSession("", ENOpenMode.omDontCare);
-            IMsgSetResponse msgSetResponse = SessionManager.DoRequests(msgSetRequest);
+            bool bSessionBegun = false;
+            try
+            {
+                SessionManager.BeginSession("", ENOpenMode.omDontCare);
+                bSessionBegun = true;
+                IMsgSetResponse msgSetResponse = SessionManager.DoRequests(msgSetRequest);
 
-            IHostRet hostRet = (IHostRet)msgSetResponse.ResponseList.GetAt(0).Detail;
-            IBSTRList supportedVersions = hostRet.SupportedQBXMLVersionList;
+                IHostRet hostRet = (IHostRet)msgSetResponse.ResponseList.GetAt(0).Detail;
+                IBSTRList supportedVersions = hostRet.SupportedQBXMLVersionList;
 
-            int i;
-            double d;
-            double dtemp = 0;
+                int i;
+                double d;
+                double dtemp = 0;
 
-            // An empty version list returns 0.
-            for (i = 0; i <= supportedVersions.Count - 1; i++)
-            { 
-                d = Convert.ToDouble(supportedVersions.GetAt(i));
+                // An empty version list returns 0.
+                for (i = 0; i <= supportedVersions.Count - 1; i++)
+                { 
+                    d = Convert.ToDouble(supportedVersions.GetAt(i), CultureInfo.InvariantCulture);
 
-                if (d > dtemp)
-                {
-                    dtemp = d;
-                }
+                    if (d > dtemp)
+                    {
+                        dtemp = d;
+                    }
             
+                }
+
+                return dtemp;
             }
-
-
-            // Skipped if anything above throws, which leaves the session open.
-            SessionManager.EndSession();
-            SessionManager.CloseConnection();
-
-            return dtemp;
+            finally
+            {
+                // Runs also when anything above throws, so neither the session nor the connection stays open.
+                if (bSessionBegun == true)
+                {
+                    SessionManager.EndSession();
+                }
+                SessionManager.CloseConnection();
+            }
         } 
 
     }

@@ -49,6 +49,8 @@ namespace Interop.QBFC13
 
         public void OpenConnection(string appID, string appName)
         {
+            if (bConnected)
+                throw new COMException("A connection is already open.");
             bConnected = true;
         }
 

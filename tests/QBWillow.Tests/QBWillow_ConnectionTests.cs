@@ -34,6 +34,8 @@ namespace QBWillow.Tests
             QuickBooksSupports(null);
             Assert.False(qb_connection.Connect(ref qb_session, ref s_Message));
             Assert.Equal("Failed to Connect to QuickBooks instance.Could not start QuickBooks.", s_Message);
+            // Connect closed the connection it opened, so it opens again.
+            qb_session.OpenConnection("", "QBWillow");
         }
 
         [Fact]

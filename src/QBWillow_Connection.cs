@@ -98,7 +98,7 @@ namespace QBWillow
             int i;
             double d;
             // Starts at 0, so an empty version list yields 0.
-            double dtemp = 0;
+            double dHighest = 0;
 
 
 
@@ -111,13 +111,13 @@ namespace QBWillow
 
 
 
-                if (d > dtemp)
+                if (d > dHighest)
                 {
-                    dtemp = d;
+                    dHighest = d;
                 }
 
             }
-            return dtemp;
+            return dHighest;
         }
 
 

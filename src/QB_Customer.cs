@@ -31,21 +31,21 @@ namespace QBWillow
 
                 int i;
                 double d;
-                double dtemp = 0;
+                double dHighest = 0;
 
                 // An empty version list returns 0.
                 for (i = 0; i <= supportedVersions.Count - 1; i++)
                 { 
                     d = Convert.ToDouble(supportedVersions.GetAt(i), CultureInfo.InvariantCulture);
 
-                    if (d > dtemp)
+                    if (d > dHighest)
                     {
-                        dtemp = d;
+                        dHighest = d;
                     }
             
                 }
 
-                return dtemp;
+                return dHighest;
             }
             finally
             {
